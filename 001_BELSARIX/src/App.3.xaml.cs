@@ -1,0 +1,184 @@
+using System;
+using BELSARIX.Services;
+using BELSARIX.ViewModels;
+using BELSARIX.Views;
+using Prism;
+using Prism.Ioc;
+using Prism.Navigation;
+using Prism.Unity;
+using Xamarin.Essentials;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+
+namespace BELSARIX
+{
+    [XamlCompilation(XamlCompilationOptions.Compile)]
+    public partial class App : PrismApplication
+    {
+        public App(IPlatformInitializer initializer) : base(initializer)
+        {
+            // Prism's base constructor has already run RegisterTypes, so these resolve. The
+            // network service is the registered singleton.
+            _networkStatusService = Container.Resolve<INetworkStatusService>();
+            _navigationService = Container.Resolve<INavigationService>();
+
+            _networkStatusService.ConnectivityChanged += NetworkStatusService_ConnectivityChanged;
+
+            Connectivity.ConnectivityChanged += Connectivity_ConnectivityChanged;
+        }
+
+        private void Connectivity_ConnectivityChanged(object sender, Xamarin.Essentials.ConnectivityChangedEventArgs e)
+        {
+            var access = e.NetworkAccess;
+            // Local-only access counts as connected. Every other NetworkAccess value is treated as
+            // a loss.
+            bool hasConnection = access == NetworkAccess.Local || access == NetworkAccess.Internet;
+
+            // The Essentials event is passed to the service. The service's own ConnectivityChanged
+            // event then drives the navigation logic below.
+            _networkStatusService.ProcessConnectivityChange(hasConnection, null);
+        }
+
+        private bool _connectionLostHandled = false;
+        private INetworkStatusService _networkStatusService;
+        private INavigationService _navigationService;
+
+        private ConnectivityStatus _lastStatus = ConnectivityStatus.Unknown;
+        private void NetworkStatusService_ConnectivityChanged(object s, ConnectivityChangedEventArgs e)
+        {
+            Log(RegionName.App, e.IsConnected, "_networkStatusService_ConnectivityChanged");
+
+            // Repeated statuses and Unknown are ignored, so only a real change between connected
+            // and disconnected can reset the flag or navigate.
+            if (_lastStatus == e.Status || e.Status == ConnectivityStatus.Unknown)
+                return;
+
+            _lastStatus = e.Status;
+
+            Log(RegionName.App, e.IsConnected, "_networkStatusService_foregroundStatusSwitched");
+
+            if (e.IsConnected)
+            {
+                _connectionLostHandled = false;
+            }
+            else if (!_connectionLostHandled)
+            {
+                Log(RegionName.App, e.IsConnected, "_networkStatusService_ConnectionLossNavigation");
+
+                // The flag is set before navigating, so a second drop before any reconnect cannot
+                // push another loss page. Only a connected status clears it.
+                _connectionLostHandled = true;
+
+                // This call is not awaited, so the handler returns before navigation finishes.
+                _ = _navigationService.NavigateAsync("AppNavigationPage/ConnectionLossPage", null, false, true);
+            }
+        }
+
+        protected override void OnInitialized()
+        {
+            InitializeComponent();
+        }
+
+        protected override void RegisterTypes(IContainerRegistry containerRegistry)
+        {
+            containerRegistry.RegisterForNavigation<AppNavigationPage>();
+            containerRegistry.RegisterForNavigation<MainPage, MainViewModel>();
+            containerRegistry.RegisterForNavigation<ConnectionLossPage, ConnectionLossViewModel>();
+
+            containerRegistry.RegisterSingleton<INetworkStatusService, NetworkStatusService>();
+            containerRegistry.RegisterSingleton<IPhoneCallService, PhoneCallService>();
+            // A transient registration, so each resolve gets a new RestService.
+            containerRegistry.Register<IRestService, RestService>();
+        }
+
+        protected override async void OnStart()
+        {
+            base.OnStart();
+
+            Log(RegionName.App, null, "OnStart");
+
+            _networkStatusService.Setup();
+            _ = _networkStatusService.CheckNowAsync();
+            
+            await NavigationService.NavigateAsync("AppNavigationPage/MainPage");
+        }
+
+        protected override void OnResume()
+        {
+            base.OnResume();
+
+            Log(RegionName.App, null, "OnResume");
+
+            // Setup and an immediate check run again on resume, so the status is refreshed each
+            // time the app returns to the foreground.
+            _networkStatusService.Setup();
+            _ = _networkStatusService.CheckNowAsync();
+        }
+
+        // Shared page frame: content area, environment colour bar and loading spinner.
+        private static View BuildPageTemplate()
+        {
+            var resources = Application.Current.Resources;
+
+            var grid = new Grid { RowSpacing = 0 };
+
+            // The gradient runs from the bottom-left towards the top. Past offset 0.4 it is
+            // AppBackgroundColor only.
+            var background = new LinearGradientBrush
+            {
+                StartPoint = new Point(0, 1),
+                EndPoint = new Point(0.3, 0)
+            };
+            background.GradientStops.Add(new GradientStop { Color = (Color)resources["AppHighlightColor"], Offset = 0f });
+            background.GradientStops.Add(new GradientStop { Color = Color.FromRgb(218, 173, 77), Offset = 0.1f });
+            background.GradientStops.Add(new GradientStop { Color = (Color)resources["AppBackgroundColor"], Offset = 0.4f });
+            grid.Background = background;
+
+            grid.RowDefinitions.Add(new RowDefinition { Height = GridLength.Star });
+            // Row 0 takes all remaining height. Row 1 is a fixed 10 units for the environment bar.
+            grid.RowDefinitions.Add(new RowDefinition { Height = new GridLength(10) });
+
+            var presenter = new ContentPresenter
+            {
+                Padding = new Thickness(10, 8, 10, 0),
+                VerticalOptions = LayoutOptions.FillAndExpand
+            };
+            Grid.SetRow(presenter, 0);
+            grid.Children.Add(presenter);
+
+            var environmentBar = new Frame
+            {
+                Padding = new Thickness(0),
+                Margin = new Thickness(0),
+                HeightRequest = 10,
+                VerticalOptions = LayoutOptions.End
+            };
+            Grid.SetRow(environmentBar, 1);
+            environmentBar.SetBinding(VisualElement.BackgroundColorProperty, new TemplateBinding("BindingContext.EnvironmentColor"));
+            // Through the NotEmpty converter, the bar appears only when EnvironmentColor has a
+            // value.
+            environmentBar.SetBinding(VisualElement.IsVisibleProperty,
+                new TemplateBinding("BindingContext.EnvironmentColor", converter: (IValueConverter)resources["NotEmpty"]));
+
+            var debugLogTap = new TapGestureRecognizer();
+            debugLogTap.SetBinding(TapGestureRecognizer.CommandProperty,
+                new Binding("ShowDebugLog", source: new RelativeBindingSource(RelativeBindingSourceMode.FindAncestorBindingContext, typeof(MainViewModel))));
+            environmentBar.GestureRecognizers.Add(debugLogTap);
+            grid.Children.Add(environmentBar);
+
+            var spinnerFrame = new Frame();
+            Grid.SetRow(spinnerFrame, 0);
+            // It spans both rows so the spinner covers the content and the bar.
+            Grid.SetRowSpan(spinnerFrame, 2);
+            spinnerFrame.Style = (Style)resources["SpinnerFrame"];
+            spinnerFrame.SetBinding(VisualElement.IsVisibleProperty, new TemplateBinding("BindingContext.Loading"));
+
+            var spinner = new ActivityIndicator();
+            spinner.SetBinding(ActivityIndicator.IsRunningProperty, new TemplateBinding("BindingContext.Loading"));
+            spinnerFrame.Content = spinner;
+            grid.Children.Add(spinnerFrame);
+
+            return grid;
+        }
+    }
+}
