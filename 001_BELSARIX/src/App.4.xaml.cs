@@ -4,7 +4,6 @@ using Prism.Unity;
 using Unity.Lifetime;
 using Xamarin.Forms;
 using System.Net.NetworkInformation;
-using System.Web.Services;
 using System.Net.Http;
 using BELSARIX.Controls;
 using BELSARIX.ViewModels;
@@ -12,8 +11,6 @@ using BELSARIX.Views;
 using Newtonsoft.Json;
 using BELSARIX.Models;
 using Newtonsoft.Json.Linq;
-using BELSARIX.Services.Cache;
-using BELSARIX.Services.Http;
 
 namespace BELSARIX
 {
@@ -27,33 +24,6 @@ namespace BELSARIX
         /// Navigation bar height in device-independent units, 60 by default.
         /// </summary>
         public static double NAV_BAR_HEIGHT = 60;
-        public App() : base(null) { }
-
-        public App(IPlatformInitializer initializer) : base(initializer) { }
-
-        protected override void OnInitialized()
-        {
-            InitializeComponent();
-
-            // On Android the window resizes when the soft keyboard opens, so focused inputs stay
-            // visible instead of being covered.
-            Xamarin.Forms.PlatformConfiguration.AndroidSpecific.Application.SetWindowSoftInputModeAdjust(this, Xamarin.Forms.PlatformConfiguration.AndroidSpecific.WindowSoftInputModeAdjust.Resize);
-
-            // Startup always opens ErrorLogListView; that name must stay registered for navigation
-            // in RegisterTypes.
-            NavigationService.NavigateAsync("ErrorLogListView");
-
-        }
-
-        //转到mainpage
-        public static void TaGoMainPage()
-        {
-            //收拾收拾数据
-            TaSettingsService.InitACData();
-
-            ((App)Current).NavigationService.NavigateAsync("/MainPage/MyNavigationPage/DashBoardPage");
-        }
-
 
         //转到login page
         public static void TaGOLoginPage()
@@ -65,117 +35,12 @@ namespace BELSARIX
         }
 
         /// <summary>
-        /// Every page name used in a navigation URI must be registered here, otherwise
-        /// NavigateAsync cannot resolve it.
-        /// </summary>
-        protected override void RegisterTypes(IContainerRegistry containerRegistry)
-        {
-            // The cache and HTTP services are singletons, so every view model shares one instance
-            // of each.
-            containerRegistry.RegisterSingleton<CacheService, CacheService>();
-            containerRegistry.RegisterSingleton<HttpService, HttpService>();
-
-            containerRegistry.RegisterForNavigation<NavigationPage>();
-            containerRegistry.RegisterForNavigation<MainPage>();
-            containerRegistry.RegisterForNavigation<SplashPage>();
-
-            containerRegistry.RegisterForNavigation<EnterprisePage>();
-            containerRegistry.RegisterForNavigation<MyNavigationPage>();
-            containerRegistry.RegisterForNavigation<DashBoardPage>();
-            containerRegistry.RegisterForNavigation<StudentPage>();
-            containerRegistry.RegisterForNavigation<TeacherPage>();
-            containerRegistry.RegisterForNavigation<ErrorLogListView>();
-
-            containerRegistry.RegisterForNavigation<AppealPage>();
-
-            containerRegistry.RegisterForNavigation<QAPage>();
-            containerRegistry.RegisterForNavigation<QAPageTop3>();
-
-            containerRegistry.RegisterForNavigation<GraduatedClassListPage>();
-
-            containerRegistry.RegisterForNavigation<PhaseReportListPage>();
-
-            containerRegistry.RegisterForNavigation<MyTutorListPage>();
-
-            containerRegistry.RegisterForNavigation<AppointTutorListPage>();
-
-            containerRegistry.RegisterForNavigation<ExamQualificationListPage>();
-
-            containerRegistry.RegisterForNavigation<StudentRapportPage>();
-
-            containerRegistry.RegisterForNavigation<ThesisCheckPage>();
-
-            containerRegistry.RegisterForNavigation<TutorsTutorTeachTimes>();
-
-            containerRegistry.RegisterForNavigation<TutorsTutorTeachTimes2>();
-
-            containerRegistry.RegisterForNavigation<GraduationQualificationsCheckListPage>();
-
-            containerRegistry.RegisterForNavigation<EntrustPage>();
-
-            containerRegistry.RegisterForNavigation<SchedulesPage>();
-
-            containerRegistry.RegisterForNavigation<ThesisDefenceListPage>();
-
-            containerRegistry.RegisterForNavigation<MessageListPage>();
-            containerRegistry.RegisterForNavigation<Message>();
-
-            containerRegistry.RegisterForNavigation<ExamineGraduatedThesisPage>();
-
-            containerRegistry.RegisterForNavigation<SurveyPage>();
-
-            containerRegistry.RegisterForNavigation<vEntrustListPage>();
-
-
-            containerRegistry.RegisterForNavigation<MentorGrantDegreePage>();
-
-            containerRegistry.RegisterForNavigation<MentorGrantExpertChang>();
-
-            containerRegistry.RegisterForNavigation<MentorGrantExpert>();
-
-            containerRegistry.RegisterForNavigation<SruveyTeacherPage>();
-
-            containerRegistry.RegisterForNavigation<ForgetPasswordPage>();
-
-            containerRegistry.RegisterForNavigation<EnterpriseInfoPage>();
-
-            containerRegistry.RegisterForNavigation<StudentsInformationPage>();
-
-
-        }
-
-
-        /// <summary>
         /// An absolute URI starting with "/" resets the navigation stack, so the user cannot go
         /// back from login to earlier pages.
         /// </summary>
         public static void TaGOLoginPageDel()
         {
             ((App)Current).NavigationService.NavigateAsync("/SplashPage/UserLoginForm");
-        }
-
-
-
-        protected override void OnStart()
-        {
-            // Runs only when Common.GetMainpageUrl returns a non-empty value.
-            if (!string.IsNullOrEmpty(Common.GetMainpageUrl()))
-            {
-                AirResTemp airRes =new AirResTemp();
-                airRes.Data = new MainpageUrlClass(new string[] { Common.GetMainpageUrl() });
-                airRes.Code = Common.StatusCodeType.Success;
-            }
-        }
-
-
-       
-
-        protected override void OnSleep()
-        {
-        }
-
-        protected override void OnResume()
-        {
         }
 
         //页面模板：可滚动的内容区，加载时显示等待框

@@ -10,7 +10,7 @@ namespace BELSARIX.Droid
     /// Orientation and screen-size changes are handled in place, so the activity isn't recreated on
     /// rotation.
     /// </summary>
-    [Activity(Label = "Geaux Vote", Theme = "@style/MainTheme", MainLauncher = false, ConfigurationChanges = ConfigChanges.ScreenSize | ConfigChanges.Orientation, ScreenOrientation = ScreenOrientation.Portrait)]
+    [Activity(Label = "Geaux Vote", Theme = "@style/MainTheme", MainLauncher = true, ConfigurationChanges = ConfigChanges.ScreenSize | ConfigChanges.Orientation, ScreenOrientation = ScreenOrientation.Portrait)]
     public class MainActivity : FormsAppCompatActivity
     {
         protected override void OnCreate(Bundle savedInstanceState)

@@ -7,6 +7,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Unity;
+using DependencyAttribute = Unity.DependencyAttribute;
 using Xamarin.Forms;
 
 namespace BELSARIX.ViewModels

@@ -79,7 +79,7 @@ namespace BELSARIX.ViewModels
                         statusTitle = "Calendar Event Added";
                         statusMessage = "Calendar event has been added";
                         break;
-                    case AddEventStatus.NoCalendar:
+                    case AddEventStatus.NoDefaultCalendar:
                         statusTitle = "Calendar Event Failed";
                         statusMessage = "Default calendar not found. Set up a calendar through the Calendar App and try again.";
                         break;

@@ -1,6 +1,7 @@
 using System;
 
 using Unity;
+using DependencyAttribute = Unity.DependencyAttribute;
 using Prism.Common;
 using Prism.Navigation;
 using Xamarin.Forms;

@@ -244,11 +244,10 @@ namespace BELSARIX.ViewModels
 				{
 					Loading = true;
 					var status = await VoterDataService.UnsubscribePhone(PhoneNumber);
-					// Unlike the other three actions, success here does not refresh subscription
-					// status, so HasSmsSubscription keeps its old value.
 					if (status.Success)
 					{
 						AlertHelper.DisplayAlert(NOTIFICATION_TITLE, "You have unsubscribed from SMS notifications.");
+                        await UpdateSubscriptionStatus(goToServer: true);
 					}
 					else
 					{

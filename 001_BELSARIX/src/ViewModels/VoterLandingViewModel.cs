@@ -79,12 +79,13 @@ namespace BELSARIX.ViewModels
 				{
 					// Forces a server fetch so the notifications page opens with current
 					// subscription data.
-					await VoterDataService.GetSubscriptionInfo(refreshFromServer: true);
+					await VoterDataService.GetSubscriptionInfo(goToServer: true);
 				}
 				catch (NotLiveException)
 				{
 					// goto main page and display somewhere
 					await NavigationService.NavigateAsync("/MaintenancePage");
+					return;
 				}
 			}
 			finally
@@ -92,8 +93,6 @@ namespace BELSARIX.ViewModels
 				Loading = false;
 			}
 
-			// Also runs after the maintenance redirect in the catch, so a second navigation
-			// follows it.
 			await NavigationService.NavigateAsync("../NotificationsPage");
 		}
 	}

@@ -6,6 +6,7 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using Unity;
+using DependencyAttribute = Unity.DependencyAttribute;
 using Xamarin.Forms;
 
 namespace BELSARIX.ViewModels

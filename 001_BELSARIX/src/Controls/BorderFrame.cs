@@ -1,0 +1,8 @@
+using Xamarin.Forms;
+
+namespace BELSARIX.Controls
+{
+    public class BorderFrame : Frame
+    {
+    }
+}

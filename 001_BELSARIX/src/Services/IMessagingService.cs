@@ -1,0 +1,8 @@
+namespace BELSARIX.Services
+{
+    public interface IMessagingService
+    {
+        ITraceService TraceService { get; set; }
+        bool RegisterForNotifications();
+    }
+}
