@@ -109,8 +109,8 @@ namespace BELSARIX.Tests
         {
             SignIn();
             var screen = Do("tap Sample Ballot", "tap Aurelie Comeaux", "tap Bastien Lirette", "tap Gaston Melancon", "tap Yvette Romero", "tap Prosper Vidrine");
-            Assert.Contains("( ) Aurelie Comeaux (DEM)\n(x) Bastien Lirette (REP)", screen.Replace("\r", ""));
-            Assert.Contains("(x) Yvette Romero\n( ) Prosper Vidrine", screen.Replace("\r", ""));
+            Assert.Contains("( ) Aurelie Comeaux (DEM)\n(x) Bastien Lirette (REP)", screen);
+            Assert.Contains("(x) Yvette Romero\n( ) Prosper Vidrine", screen);
 
             Start();
             screen = Do("tap Jump In", "tap Sample Ballot");
@@ -137,7 +137,7 @@ namespace BELSARIX.Tests
             Assert.StartsWith("# Early Voting Locations", screen);
             Assert.Contains("May be open limited dates.  Select the location for details.", screen);
             Assert.Contains("Early voting: Sat, Mar 6 - Sat, Mar 13, 2027", screen);
-            Assert.StartsWith("# Early Voting Location", Do("tap Bluebonnet Branch Library"));
+            Assert.StartsWith("# Early Voting Location\nBluebonnet Branch Library", Do("tap Bluebonnet Branch Library"));
         }
 
         [Fact]
@@ -145,7 +145,7 @@ namespace BELSARIX.Tests
         {
             SignIn();
             var screen = Do("menu", "tap Election Calendar", "tap Early Voting");
-            Assert.Contains("Sat, Mar 6, 2027\nEarly voting\n[Add to calendar]", screen.Replace("\r", ""));
+            Assert.Contains("Sat, Mar 6, 2027\nEarly voting\n[Add to calendar]", screen);
 
             Do("tap Add to calendar", "tap Add to calendar");
 
@@ -159,8 +159,8 @@ namespace BELSARIX.Tests
         {
             SignIn();
             var screen = Do("tap Districts");
-            Assert.Contains("Congressional District\n6\n", screen.Replace("\r", ""));
-            Assert.Contains("Metro Council District\n8", screen.Replace("\r", ""));
+            Assert.Contains("Congressional District\n6\n", screen);
+            Assert.Contains("Metro Council District\n8", screen);
         }
 
         [Fact]
@@ -204,12 +204,16 @@ namespace BELSARIX.Tests
             Assert.Contains("Alert: Notifications | A confirmation email will be sent", Printed);
             Assert.Contains("Alert: Notifications | You are now subscribed to SMS notifications. [OK]", Printed);
             Assert.Contains("Alert: Notifications | You are now subscribed to push notifications. [OK]", Printed);
+            Assert.Contains("You have an email subscription.", screen);
+            Assert.Contains("You have an SMS subscription.", screen);
             Assert.Contains("[Unsubscribe Push]", screen);
 
             screen = Do("tap Unsubscribe Email", "tap Unsubscribe SMS", "tap Unsubscribe Push");
 
             Assert.Contains("Alert: Notifications | This email will be unsubscribed. [OK]", Printed);
             Assert.Contains("Alert: Notifications | You have unsubscribed from SMS notifications. [OK]", Printed);
+            Assert.DoesNotContain("You have an email subscription.", screen);
+            Assert.DoesNotContain("You have an SMS subscription.", screen);
             Assert.Contains("[Subscribe Push]", screen);
         }
 
@@ -219,7 +223,6 @@ namespace BELSARIX.Tests
             Settings["IsLive"] = false;
             Settings["SiteMessage"] = "Back at noon.";
             SaveData();
-            Start();
             var screen = Start();
             Assert.Contains("Down for maintenance.", screen);
             Assert.Contains("Back at noon.", screen);
