@@ -42,7 +42,7 @@ namespace BELSARIX.Tests
                     http.GetStringAsync(Config.VoterPortalServiceUrl + "GetSettings?appVersion=1.0").Wait();
                     break;
                 }
-                catch (Exception) when (i < 100)
+                catch (Exception) when (i < 300)
                 {
                     Thread.Sleep(100);
                 }
