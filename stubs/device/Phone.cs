@@ -106,8 +106,6 @@ namespace DeviceHost
                     break;
                 case CheckBox box:
                     return prefix + (box.IsChecked ? "(x) " : "( ) ");
-                case Switch toggle:
-                    return prefix + (toggle.IsToggled ? "(x) " : "( ) ");
                 default:
                     foreach (var child in element.LogicalChildren)
                         prefix = Draw(child, items, prefix);

@@ -77,7 +77,6 @@ namespace Xamarin.Essentials
         public bool Equals(DevicePlatform other) => _platform == other._platform;
         public override bool Equals(object obj) => obj is DevicePlatform other && Equals(other);
         public override int GetHashCode() => _platform?.GetHashCode() ?? 0;
-        public override string ToString() => _platform;
 
         public static bool operator ==(DevicePlatform left, DevicePlatform right) => left.Equals(right);
         public static bool operator !=(DevicePlatform left, DevicePlatform right) => !left.Equals(right);

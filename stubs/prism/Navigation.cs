@@ -13,7 +13,6 @@ namespace Prism.Navigation
 {
     public interface INavigationParameters
     {
-        void Add(string key, object value);
         object this[string key] { get; }
         T GetValue<T>(string key);
     }

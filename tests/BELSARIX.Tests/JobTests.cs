@@ -92,7 +92,7 @@ namespace BELSARIX.Tests
             Assert.Contains("Status: Inactive", screen);
             Assert.Contains("Parish: East Baton Rouge", screen);
             Assert.Contains("Ward/Precinct: 03-15", screen);
-            Assert.Contains("Your next election: Sat, Mar 20, 2027", screen);
+            Assert.Contains("Your next election: Sat, Mar 20, 2038", screen);
             Assert.Contains("Cypress Bend Community Center 4100 Cypress Bend Rd Baton Rouge, LA 70806", screen);
 
             screen = Do("tap Your registration is inactive");
@@ -101,7 +101,10 @@ namespace BELSARIX.Tests
 
             Do("back", "tap Directions");
             Assert.Contains("Browser: https://maps.google.com/", Printed);
-            Assert.StartsWith("# My Information", Do("tap My Information"));
+            screen = Do("tap My Information");
+            Assert.StartsWith("# My Information", screen);
+            Assert.Contains("Party: Democrat", screen);
+            Assert.Contains("Registration Number: 1001377", screen);
         }
 
         [Fact]
@@ -136,7 +139,7 @@ namespace BELSARIX.Tests
 
             Assert.StartsWith("# Early Voting Locations", screen);
             Assert.Contains("May be open limited dates.  Select the location for details.", screen);
-            Assert.Contains("Early voting: Sat, Mar 6 - Sat, Mar 13, 2027", screen);
+            Assert.Contains("Early voting: Sat, Mar 6 - Sat, Mar 13, 2038", screen);
             Assert.StartsWith("# Early Voting Location\nBluebonnet Branch Library", Do("tap Bluebonnet Branch Library"));
         }
 
@@ -145,11 +148,11 @@ namespace BELSARIX.Tests
         {
             SignIn();
             var screen = Do("menu", "tap Election Calendar", "tap Early Voting");
-            Assert.Contains("Sat, Mar 6, 2027\nEarly voting\n[Add to calendar]", screen);
+            Assert.Contains("Sat, Mar 6, 2038\nEarly voting\n[Add to calendar]", screen);
 
             Do("tap Add to calendar", "tap Add to calendar");
 
-            Assert.Contains("Calendar: event added \"Early voting - 03/20 Election\" on 2027-03-06\nAlert: Calendar Event Added | Calendar event has been added [OK]\n"
+            Assert.Contains("Calendar: event added \"Early voting - 03/20 Election\" on 2038-03-06\nAlert: Calendar Event Added | Calendar event has been added [OK]\n"
                 + "Alert: Calendar Event | Event already exists in your calendar [OK]", Printed);
             Assert.StartsWith("# Sample Ballot", Do("tap Go to ballot"));
         }

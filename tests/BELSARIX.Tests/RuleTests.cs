@@ -250,8 +250,8 @@ namespace BELSARIX.Tests
 
             var (service, network) = await Connect(1, 24);
             var offices = await service.GetOfficesAndOfficials();
-            network.Dispose();
             Assert.Same(offices, await service.GetOfficesAndOfficials());
+            network.Dispose();
 
             (service, network) = await Connect(0, 24);
             var ballot = await service.GetBallot();

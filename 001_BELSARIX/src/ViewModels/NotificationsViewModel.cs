@@ -247,7 +247,7 @@ namespace BELSARIX.ViewModels
 					if (status.Success)
 					{
 						AlertHelper.DisplayAlert(NOTIFICATION_TITLE, "You have unsubscribed from SMS notifications.");
-                        await UpdateSubscriptionStatus(goToServer: true);
+						await UpdateSubscriptionStatus(goToServer: true);
 					}
 					else
 					{
