@@ -40,7 +40,7 @@ namespace BELSARIX
         /// </summary>
         public static void TaGOLoginPageDel()
         {
-            ((App)Current).NavigationService.NavigateAsync("/SplashPage/UserLoginForm");
+            ((App)Current).NavigationService.NavigateAsync("/MainPage");
         }
 
         //页面模板：可滚动的内容区，加载时显示等待框

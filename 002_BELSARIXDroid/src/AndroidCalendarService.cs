@@ -64,7 +64,7 @@ namespace BELSARIX.Droid
         {
             string[] fields = { "_id", "calendar_displayName", "account_name" };
             string primaryCalendarQuery = "visible = 1 AND isPrimary = 1";
-            var calendarCursor = _context.ContentResolver.Query(Android.Provider.CalendarContract.Calendars.ContentUri, fields, primaryCalendarQuery, null, null);
+            using var calendarCursor = _context.ContentResolver.Query(Android.Provider.CalendarContract.Calendars.ContentUri, fields, primaryCalendarQuery, null, null);
 
             if (calendarCursor.Count == 0)
             {
@@ -88,7 +88,7 @@ namespace BELSARIX.Droid
             string[] fields = { Android.Provider.CalendarContract.Events.InterfaceConsts.CalendarId, Android.Provider.CalendarContract.Events.InterfaceConsts.Title, Android.Provider.CalendarContract.Events.InterfaceConsts.Dtstart, Android.Provider.CalendarContract.Events.InterfaceConsts.Dtend };
             string eventsCalendarQuery = $"{Android.Provider.CalendarContract.Events.InterfaceConsts.CalendarId} = ? AND {Android.Provider.CalendarContract.Events.InterfaceConsts.Dtstart} = ? AND {Android.Provider.CalendarContract.Events.InterfaceConsts.Title} = ?";
             string[] selectArgs = { calendarId, GetCalendarDateFormat(date).ToString(), title };
-            var eventsCursor = _context.ContentResolver.Query(Android.Provider.CalendarContract.Events.ContentUri, fields, eventsCalendarQuery, selectArgs, null);
+            using var eventsCursor = _context.ContentResolver.Query(Android.Provider.CalendarContract.Events.ContentUri, fields, eventsCalendarQuery, selectArgs, null);
 
             return eventsCursor.Count > 0;
         }

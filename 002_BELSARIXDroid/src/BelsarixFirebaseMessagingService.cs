@@ -81,7 +81,7 @@ namespace BELSARIX.Droid
         {
             try
             {
-                FirebaseMessagingServiceInitializer.TraceService.Trace($"Message from: {message.From}");
+                FirebaseMessagingServiceInitializer.TraceService?.Trace($"Message from: {message.From}");
 
                 var notification = message.GetNotification();
                 if (notification != null)
@@ -101,7 +101,7 @@ namespace BELSARIX.Droid
             }
             catch(Exception exc)
             {
-                FirebaseMessagingServiceInitializer.AnalyticsService.TrackError(exc);
+                FirebaseMessagingServiceInitializer.AnalyticsService?.TrackError(exc);
             }
         }
 

@@ -49,7 +49,7 @@ namespace Android.Content
 
 namespace Android.Database
 {
-    public interface ICursor
+    public interface ICursor : IDisposable
     {
         int Count { get; }
         bool MoveToFirst();
@@ -66,6 +66,7 @@ namespace Android.Database
         public int Count => _rows.Count;
         public bool MoveToFirst() => (_position = 0) < Count;
         public string GetString(int columnIndex) => _rows[_position][columnIndex];
+        public void Dispose() { }
     }
 }
 

@@ -1,7 +1,11 @@
 using System;
 using System.Linq;
+using System.Reflection;
 using Android.App;
 using Android.Host;
+using BELSARIX.Droid;
+using BELSARIX.Services;
+using Unity;
 using Xunit;
 
 namespace BELSARIX.Tests
@@ -287,6 +291,11 @@ namespace BELSARIX.Tests
 
             Assert.Contains("Alert: Error | An error occurred [OK]", Printed);
             Assert.Contains("LogError: System.Net.Http.HttpRequestException: Response status code does not indicate success: 500", PortalOutput);
+
+            var error = new ApplicationException("Unrecognized error code in DoSubscribePhone.");
+            error.Data.Add("Code", null);
+            Container.Resolve<IAnalyticsService>().TrackError(error).Wait();
+            Assert.Contains("LogError: System.ApplicationException: Unrecognized error code in DoSubscribePhone. Code= AppVersion=1.0", PortalOutput);
         }
 
         [Fact]
@@ -298,6 +307,12 @@ namespace BELSARIX.Tests
             Do("push Polls open at 7 am");
 
             Assert.Contains("Notification: Polls open at 7 am", Printed);
+
+            // A message that starts the service before the app has handed it its services.
+            foreach (var name in new[] { "TraceService", "AnalyticsService" })
+                typeof(FirebaseMessagingServiceInitializer).GetProperty(name, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
+            Do("push Polls close at 8 pm");
+            Assert.Contains("Notification: Polls close at 8 pm", Printed);
         }
     }
 }

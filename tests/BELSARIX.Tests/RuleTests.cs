@@ -148,6 +148,8 @@ namespace BELSARIX.Tests
 
             Assert.Contains("Down for maintenance.", Do("tap Notifications"));
             Assert.DoesNotContain("LogError", PortalOutput);
+            // The notifications page is not opened over the maintenance page.
+            Assert.Single(Container.Resolve<ITraceService>().DebugMessages, m => m.Contains("GetSubscriptionInfo"));
         }
 
         [Fact]

@@ -34,10 +34,8 @@ namespace BELSARIX.Services
 			if (exception is VoterPortalException)
 				return;
 
-			// Data.Add throws if the key already exists, so an exception passed in a second time
-			// throws here.
-			exception.Data.Add("AppVersion", _version);
-			exception.Data.Add("Platform", _platform);
+			exception.Data["AppVersion"] = _version;
+			exception.Data["Platform"] = _platform;
 			var error = new ErrorInformation(_environment, "Geaux Vote Mobile", exception);
 
 			try

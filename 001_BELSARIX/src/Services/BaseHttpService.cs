@@ -126,7 +126,7 @@ namespace BELSARIX.Services
 			// Example: {a:"x y", b:"1"} gives "base?a=x%20y&b=1". Keys are not encoded, and no
 			// parameters leaves a trailing "?".
 			return baseUri + "?" + string.Join("&", (from name in parameters.Keys
-													select name + "=" + System.Web.HttpUtility.UrlPathEncode(parameters[name])).ToArray());
+													select name + "=" + Uri.EscapeDataString(parameters[name])).ToArray());
 		}
 
 		protected string BuildActionUri(string baseUri, object parameters)

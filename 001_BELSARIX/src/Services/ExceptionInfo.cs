@@ -32,8 +32,7 @@ namespace BELSARIX.Services
 			ExceptionData = new List<ValuePair>();
 			foreach (var item in ex.Data.Keys)
 			{
-				// A Data value of null makes ToString throw here.
-				ExceptionData.Add(new ValuePair() { Name = item.ToString(), Value = ex.Data[item].ToString() });
+				ExceptionData.Add(new ValuePair() { Name = item.ToString(), Value = ex.Data[item]?.ToString() });
 			}
 
 			if (ex.InnerException != null)

@@ -67,7 +67,8 @@ namespace BELSARIX.ViewModels
 
         async void StartInitialize()
         {
-            EnvironmentColor = SettingsService.EnvironmentColor;
+            if (SettingsService.LastRetrieved.HasValue)
+                EnvironmentColor = SettingsService.EnvironmentColor;
 
             ShowMessages();
 
