@@ -25,10 +25,10 @@ namespace BELSARIX
         /// </summary>
         public static double NAV_BAR_HEIGHT = 60;
 
-        //转到login page
-        public static void TaGOLoginPage()
+        // Goes to the login page
+        public static void GoToLoginPage()
         {
-            TaGOLoginPageDel();
+            NavigateToLoginPage();
 
             return;
 
@@ -38,13 +38,13 @@ namespace BELSARIX
         /// An absolute URI starting with "/" resets the navigation stack, so the user cannot go
         /// back from login to earlier pages.
         /// </summary>
-        public static void TaGOLoginPageDel()
+        public static void NavigateToLoginPage()
         {
             ((App)Current).NavigationService.NavigateAsync("/MainPage");
         }
 
-        //页面模板：可滚动的内容区，加载时显示等待框
-        internal static object LoadDataTemplate()
+        // Page template: a scrolling content area, with a spinner while loading
+        internal static object BuildBasePageTemplate()
         {
             // Builds the shared page layout: a single star-sized row holding the scrolling content
             // and, layered on top of it in the same row, the loading spinner frame.

@@ -19,7 +19,7 @@ namespace BELSARIX
         private INavigationService _navigationService;
 
         // Shared page frame: content area, environment colour bar and loading spinner.
-        private static View BuildPageTemplate()
+        private static View BuildLoginPageTemplate()
         {
             var resources = Application.Current.Resources;
 

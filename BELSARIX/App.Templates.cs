@@ -13,7 +13,7 @@ namespace BELSARIX
             public object[] parentValues;
             public object root;
 
-            public object LoadDataTemplate() => BuildPageTemplate();
+            public object LoadDataTemplate() => BuildLoginPageTemplate();
         }
 
         class BasePageTemplateLoader
@@ -21,7 +21,7 @@ namespace BELSARIX
             public object[] parentValues;
             public object root;
 
-            public object LoadDataTemplate() => App.LoadDataTemplate();
+            public object LoadDataTemplate() => BuildBasePageTemplate();
         }
 
         // A section title above its content, underlined by the region line.
