@@ -73,9 +73,7 @@ namespace BELSARIX.Droid
             else
             {
                 calendarCursor.MoveToFirst();
-                var calendarId = calendarCursor.GetString(0);
-                
-                return calendarId;
+                return calendarCursor.GetString(0);
             }
         }
 

@@ -75,7 +75,7 @@ namespace BELSARIX.Droid
 
             // This id must match the channel id used when notifications are built in
             // BelsarixFirebaseMessagingService.
-            NotificationChannel channel = new NotificationChannel("GeauxVoteChannelId", "GeauxVoteChannel", NotificationImportance.Default)
+            NotificationChannel channel = new NotificationChannel(App.FCM_CHANNEL_ID, "GeauxVoteChannel", NotificationImportance.Default)
             { Description = string.Empty };
             NotificationManager notificationManager = (NotificationManager)_context.GetSystemService(Context.NotificationService);
             notificationManager.CreateNotificationChannel(channel);

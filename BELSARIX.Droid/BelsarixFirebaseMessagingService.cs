@@ -112,7 +112,7 @@ namespace BELSARIX.Droid
             // OneShot means the pending intent can be used only once.
             var pendingIntent = PendingIntent.GetActivity(this, 0, intent, PendingIntentFlags.OneShot);
 
-            var notificationBuilder = new NotificationCompat.Builder(this, "GeauxVoteChannelId");
+            var notificationBuilder = new NotificationCompat.Builder(this, App.FCM_CHANNEL_ID);
             notificationBuilder.SetSmallIcon(Resource.Drawable.ic_MessagePending)
                 .SetContentText(message)
                 .SetAutoCancel(true)

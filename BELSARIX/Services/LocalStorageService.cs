@@ -48,8 +48,7 @@ namespace BELSARIX.Services
         public BallotMarkings GetBallotMarkings(int electionId)
         {
             var key = GetKey(electionId);
-            var markings = GetStoredValue<BallotMarkings>(key);
-            return markings; 
+            return GetStoredValue<BallotMarkings>(key);
         }
 
         public void SaveBallotMarkings(BallotMarkings markings)

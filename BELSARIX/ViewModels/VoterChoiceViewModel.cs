@@ -57,7 +57,7 @@ namespace BELSARIX.ViewModels
 					else
 						await NavigationService.NavigateAsync("/MasterPage/NavigationPage/VoterLandingPage");
 				}
-				catch (NotLiveException ex)
+				catch (NotLiveException)
 				{
 					// goto main page and display somewhere
 					await NavigationService.NavigateAsync("/MaintenancePage");

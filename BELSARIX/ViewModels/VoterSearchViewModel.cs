@@ -110,7 +110,7 @@ namespace BELSARIX.ViewModels
 						if (!VoterDataService.SearchedBoth)
 							AlertHelper.SearchMessage();
 
-						// navigate to propergte page
+						// navigate to proper page
 						if (_destination == "location")
 							await NavigationService.NavigateAsync("/MasterPage/NavigationPage/LocationTypePage");
 						else if (_destination == "calendar")
