@@ -284,6 +284,7 @@ namespace BELSARIX.Tests
         sealed class Network : IDisposable
         {
             readonly HttpListener _listener = new HttpListener();
+            volatile bool _cut;
 
             public Network()
             {
@@ -310,12 +311,17 @@ namespace BELSARIX.Tests
                         context.Response.Close(answer, false);
                     }
                 }
-                catch (Exception) when (!_listener.IsListening)
+                catch (Exception) when (_cut)
                 {
                 }
             }
 
-            public void Dispose() => _listener.Close();
+            // Marked first: the listener reports itself listening until Close has ended the open connections.
+            public void Dispose()
+            {
+                _cut = true;
+                _listener.Close();
+            }
         }
     }
 }
