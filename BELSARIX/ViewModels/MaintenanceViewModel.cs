@@ -67,9 +67,6 @@ namespace BELSARIX.ViewModels
 
         async void StartInitialize()
         {
-            if (SettingsService.LastRetrieved.HasValue)
-                EnvironmentColor = SettingsService.EnvironmentColor;
-
             ShowMessages();
 
             // When an update is forced the page never polls, because only a new app version can
